@@ -72,7 +72,8 @@ namespace AppServer
 
         public void BuscarPathProgramaArreglo(object[] pArrPrograma, string pStParams, string pStTipUsua, string pStCodUsua, out object[] pDataOUT)
         {
-            pDataOUT = pArrPrograma.Select(p => (object)(pStTipUsua + "/" + pStCodUsua + "/" + p + "?" + pStParams + "&usuario=" + User)).ToArray();
+            string query = "?" + pStParams + "&usuario=" + User;
+            pDataOUT = pArrPrograma.Select(p => (object)(pStTipUsua + "/" + pStCodUsua + "/" + p + query)).ToArray();
         }
 
         public int GenerarRMT(object[] pDataIN)
