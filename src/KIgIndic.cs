@@ -327,7 +327,9 @@ namespace KIgIndicBD
         {
             g_valueA = valueA;
             g_valueB = valueB;
-            // The previous channel, if any, is replaced without being closed here.
+            // The previous channel, often faulted after a failure, is aborted so that its
+            // connection and session are released before it is replaced.
+            if (com != null) { ((System.ServiceModel.IClientChannel)com).Abort(); }
             com = new ServiceWrapper<ServiceReference.IKIgIndicWCF>(valueA, valueB).Channel;
         }
 

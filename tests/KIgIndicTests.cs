@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Runtime.InteropServices;
 using System.ServiceModel;
 using AppServer;
@@ -73,6 +74,10 @@ namespace KIgIndicBD.Tests
             client.Set_Appserver(address.TrimEnd('/'), Service);
             object data;
             string error;
+            Assert.Equal(0, client.ProgramLogin(new object[] { "ana" }, out data, out error));
+            IClientChannel previous = (IClientChannel)typeof(KIgIndic).GetField("com", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(client);
+            client.Set_Appserver(address, Service);
+            Assert.Equal(CommunicationState.Closed, previous.State);
             Assert.Equal(0, client.ProgramLogin(new object[] { "ana" }, out data, out error));
             client.Dispose();
             Assert.StartsWith("System.ObjectDisposedException", Assert.Throws<COMException>(() => client.Generic(new object[0], out data)).Message);
