@@ -95,7 +95,7 @@ namespace KIgIndicBD
                 // A null result is returned as DBNull.Value, so the COM client receives a Null
                 // variant instead of an empty one.
                 if (objResultado == null) { return DBNull.Value; }
-                else { return (object)(objResultado); }
+                else { return objResultado; }
             }
             catch (System.ServiceModel.FaultException TheFault)
             {
@@ -109,14 +109,14 @@ namespace KIgIndicBD
                 InicializaServer();
                 object objResultado = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 if (objResultado == null) { return DBNull.Value; }
-                else { return (object)(objResultado); }
+                else { return objResultado; }
             }
             catch (System.TimeoutException)
             {
                 InicializaServer();
                 object objResultado = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 if (objResultado == null) { return DBNull.Value; }
-                else { return (object)(objResultado); }
+                else { return objResultado; }
             }
             catch (Exception ex)
             {
@@ -240,7 +240,7 @@ namespace KIgIndicBD
         {
             try
             {
-                return com.AS_GetParams(ProviderName, ref (OwnerData));
+                return com.AS_GetParams(ProviderName, ref OwnerData);
             }
             catch (System.ServiceModel.FaultException TheFault)
             {
@@ -249,7 +249,7 @@ namespace KIgIndicBD
             catch (System.ServiceModel.CommunicationException)
             {
                 InicializaServer();
-                return com.AS_GetParams(ProviderName, ref (OwnerData));
+                return com.AS_GetParams(ProviderName, ref OwnerData);
             }
             catch (System.TimeoutException TheFault)
             {
@@ -268,7 +268,7 @@ namespace KIgIndicBD
         {
             try
             {
-                return com.AS_RowRequest(ProviderName, Row, RequestType, ref (OwnerData));
+                return com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
             }
             catch (System.ServiceModel.FaultException TheFault)
             {
@@ -277,7 +277,7 @@ namespace KIgIndicBD
             catch (System.ServiceModel.CommunicationException)
             {
                 InicializaServer();
-                return com.AS_RowRequest(ProviderName, Row, RequestType, ref (OwnerData));
+                return com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
             }
             catch (System.TimeoutException TheFault)
             {
@@ -296,7 +296,7 @@ namespace KIgIndicBD
         {
             try
             {
-                com.AS_Execute(ProviderName, CommandText, ref (Params), ref (OwnerData));
+                com.AS_Execute(ProviderName, CommandText, ref Params, ref OwnerData);
             }
             catch (System.ServiceModel.FaultException TheFault)
             {
@@ -352,7 +352,7 @@ namespace KIgIndicBD
                 object[] v_data_in=(object[])p_data_in;
                 object[] v_data_out;
                 int resultado =  com.ProgramLogin(v_data_in, out v_data_out, out p_txtError);
-                p_data_out = (object)v_data_out;
+                p_data_out = v_data_out;
                 return resultado;
             }
             catch (System.ServiceModel.FaultException TheFault)
@@ -394,7 +394,7 @@ namespace KIgIndicBD
             {
                 object[] p_DataOUT;
                 int resultado = com.Generic(objIN, out p_DataOUT);
-                pDataOUT = (object)p_DataOUT;
+                pDataOUT = p_DataOUT;
                 return resultado;
             }
             catch (System.ServiceModel.FaultException TheFault)
@@ -486,7 +486,7 @@ namespace KIgIndicBD
                 // general handler with the InvalidCastException type name.
                 object[] objArr= (object[])pArrPrograma;
                 com.BuscarPathProgramaArreglo(objArr, pStParams, pStTipUsua, pStCodUsua, out pDataOUT_prg);
-                pDataOUT = (object)pDataOUT_prg;
+                pDataOUT = pDataOUT_prg;
             }
             catch (System.ServiceModel.FaultException TheFault)
             {
@@ -573,7 +573,7 @@ namespace KIgIndicBD
                 object[] objArr = (object[])pDataIN;
                 object[] p_DataOUT;
                 int resultado = com.EjecutarSQL(objArr, out p_DataOUT, out pStError);
-                pDataOUT = (object)p_DataOUT;
+                pDataOUT = p_DataOUT;
                 return resultado;
             }
             catch (System.ServiceModel.FaultException TheFault)
@@ -586,7 +586,7 @@ namespace KIgIndicBD
                 object[] objArr = (object[])pDataIN;
                 object[] p_DataOUT;
                 int resultado = com.EjecutarSQL(objArr, out p_DataOUT, out pStError);
-                pDataOUT = (object)p_DataOUT;
+                pDataOUT = p_DataOUT;
                 return resultado;
             }
             catch (System.TimeoutException)
@@ -595,7 +595,7 @@ namespace KIgIndicBD
                 object[] objArr = (object[])pDataIN;
                 object[] p_DataOUT;
                 int resultado = com.EjecutarSQL(objArr, out p_DataOUT, out pStError);
-                pDataOUT = (object)p_DataOUT;
+                pDataOUT = p_DataOUT;
                 return resultado;
             }
             catch (Exception ex)
