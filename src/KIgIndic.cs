@@ -349,9 +349,8 @@ namespace KIgIndicBD
                 // Stored before the cast so InicializaServer can replay the same login after a
                 // reconnect. It is set even if the cast or the call below fails.
                 g_data_in = p_data_in;
-                object[] v_data_in=(object[])p_data_in;
                 object[] v_data_out;
-                int resultado =  com.ProgramLogin(v_data_in, out v_data_out, out p_txtError);
+                int resultado =  com.ProgramLogin((object[])p_data_in, out v_data_out, out p_txtError);
                 p_data_out = v_data_out;
                 return resultado;
             }
@@ -484,8 +483,7 @@ namespace KIgIndicBD
                 object[] pDataOUT_prg;
                 // This cast is inside the try, so a non-array argument is reported through the
                 // general handler with the InvalidCastException type name.
-                object[] objArr= (object[])pArrPrograma;
-                com.BuscarPathProgramaArreglo(objArr, pStParams, pStTipUsua, pStCodUsua, out pDataOUT_prg);
+                com.BuscarPathProgramaArreglo((object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out pDataOUT_prg);
                 pDataOUT = pDataOUT_prg;
             }
             catch (System.ServiceModel.FaultException TheFault)
@@ -513,8 +511,7 @@ namespace KIgIndicBD
         {
             try
             {
-                object[] objArr=(object[])pDataIN;
-                return com.GenerarRMT(objArr);
+                return com.GenerarRMT((object[])pDataIN);
             }
             catch (System.ServiceModel.FaultException TheFault)
             {
@@ -541,8 +538,7 @@ namespace KIgIndicBD
         {
             try
             {
-                object[] objArr=(object[])pDataIN;
-                com.AsignaEmpresa(objArr);
+                com.AsignaEmpresa((object[])pDataIN);
             }
             catch (System.ServiceModel.FaultException TheFault)
             {
@@ -570,9 +566,8 @@ namespace KIgIndicBD
         {
             
             try {
-                object[] objArr = (object[])pDataIN;
                 object[] p_DataOUT;
-                int resultado = com.EjecutarSQL(objArr, out p_DataOUT, out pStError);
+                int resultado = com.EjecutarSQL((object[])pDataIN, out p_DataOUT, out pStError);
                 pDataOUT = p_DataOUT;
                 return resultado;
             }
@@ -583,18 +578,16 @@ namespace KIgIndicBD
             catch (System.ServiceModel.CommunicationException)
             {
                 InicializaServer();
-                object[] objArr = (object[])pDataIN;
                 object[] p_DataOUT;
-                int resultado = com.EjecutarSQL(objArr, out p_DataOUT, out pStError);
+                int resultado = com.EjecutarSQL((object[])pDataIN, out p_DataOUT, out pStError);
                 pDataOUT = p_DataOUT;
                 return resultado;
             }
             catch (System.TimeoutException)
             {
                 InicializaServer();
-                object[] objArr = (object[])pDataIN;
                 object[] p_DataOUT;
-                int resultado = com.EjecutarSQL(objArr, out p_DataOUT, out pStError);
+                int resultado = com.EjecutarSQL((object[])pDataIN, out p_DataOUT, out pStError);
                 pDataOUT = p_DataOUT;
                 return resultado;
             }
