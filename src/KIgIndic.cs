@@ -13,7 +13,7 @@ namespace KIgIndicBD
     [ComVisible(true)]
     public interface IKIgIndic
     {
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string baseAddress, string serviceName);
         /// <summary>
         /// Returns the service's result code. InicializaServer treats 1 as a login failure.
         /// </summary>
@@ -54,8 +54,8 @@ namespace KIgIndicBD
         /// <summary>
         /// Kept so that InicializaServer can rebuild the channel with the same arguments.
         /// </summary>
-        string g_valueA;
-        string g_valueB;
+        string g_baseAddress;
+        string g_serviceName;
         /// <summary>
         /// Text reported to the client for timeouts, and for communication failures in methods that
         /// do not retry. It is prefixed with the exception's full type name.
@@ -71,7 +71,7 @@ namespace KIgIndicBD
         /// </summary>
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_baseAddress, g_serviceName);
             // Passing g_data_out as the out argument overwrites it on every reconnect. It is never
             // read elsewhere.
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
@@ -323,14 +323,14 @@ namespace KIgIndicBD
         /// <summary>
         /// Must be called before any other member, because every method dereferences com.
         /// </summary>
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string baseAddress, string serviceName)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_baseAddress = baseAddress;
+            g_serviceName = serviceName;
             // The previous channel, often faulted after a failure, is aborted so that its
             // connection and session are released before it is replaced.
             if (com != null) { ((System.ServiceModel.IClientChannel)com).Abort(); }
-            com = new ServiceWrapper<ServiceReference.IKIgIndicWCF>(valueA, valueB).Channel;
+            com = new ServiceWrapper<ServiceReference.IKIgIndicWCF>(baseAddress, serviceName).Channel;
         }
 
         private void OnChannelFaulted(object sender, EventArgs e)

@@ -3,16 +3,16 @@ using System.ServiceModel;
 namespace KactusDiscovery
 {
     /// <summary>
-    /// Opens a session channel to the service named valueB on the application server at base address valueA.
+    /// Opens a session channel to the service serviceName on the application server at baseAddress.
     /// </summary>
     public class ServiceWrapper<T>
     {
         public T Channel { get; private set; }
 
-        public ServiceWrapper(string valueA, string valueB)
+        public ServiceWrapper(string baseAddress, string serviceName)
         {
             ChannelFactory<T> factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None),
-                new EndpointAddress(valueA.TrimEnd('/') + "/" + valueB));
+                new EndpointAddress(baseAddress.TrimEnd('/') + "/" + serviceName));
             KnownTypesBehavior.Apply(factory.Endpoint.Contract);
             factory.Open();
             Channel = factory.CreateChannel();
